@@ -2,14 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Windows;
-using IUV.Component.Quote.QuoteChart.ViewModel;
 using Bribebex.Component.AIRobot.View;
 
 using Bribebex.Engine.AIRobot;
 
 using IUV.Core;
 using Bribebex.Component.AIRobot.ViewModel;
-using IUV.Component.Quote.StockQuoteService;
 
 namespace Bribebex.Component.AIRobot
 {

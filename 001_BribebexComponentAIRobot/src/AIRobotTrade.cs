@@ -149,7 +149,7 @@ namespace Bribebex.Component.AIRobot
                 if (ret.ErrorNo == 0)
                 {
                     StrategyTradeInfo info = ret.Result;
-                    if (info.trade_status == StrategyTradeStatus.Running)
+                    if (info.trade_status == StrategyTradeStatus.Runing)
                     {
                         cboFrequencySet.IsEnabled = false;
                         btnStartTrade.IsEnabled = false;

@@ -1335,7 +1335,7 @@ namespace Bribebex.Component.AIRobot
                 // detailInfo.factor_name in place.
                 string nameTemp = detailInfo.factor_name;
 
-                ReFactorNameWindow window = new ReFactorNameWindow(detailInfo);
+                NewFactorNameWindow window = new NewFactorNameWindow(detailInfo);
                 window.Owner = IuvContext.MainWidow;
                 window.WindowStartupLocation = WindowStartupLocation.CenterScreen;
                 bool? dialogResult = window.ShowDialog();
@@ -1413,7 +1413,7 @@ namespace Bribebex.Component.AIRobot
                 {
                     // Only combination backtests send a factor id. The strategy id is sent for
                     // every type, even when it is null.
-                    if (this.currentType == BackTestType.FactorBacktest)
+                    if (this.currentType == BackTestType.FactorBackTest)
                     {
                         info.factor_id = this.detailInfo.factor_id;
                     }
@@ -1582,7 +1582,7 @@ namespace Bribebex.Component.AIRobot
 
             tradeFactorKeys = null;
             bool bQueryEntrust = false;
-            if (currentType == BackTestType.FactorBacktest)
+            if (currentType == BackTestType.FactorBackTest)
             {
                 ContentDetail = "策略组合";
                 VisibilityStatus = VisibilityVisible;
@@ -1681,7 +1681,7 @@ namespace Bribebex.Component.AIRobot
                 this.progressRing.IsActive = (false);
             #endregion
 
-            if (currentType == BackTestType.FactorBacktest)
+            if (currentType == BackTestType.FactorBackTest)
             {
                 ContentDetail = "策略组合";
                 this.detailInfo = CloneStrategyFactor(detailInfo);

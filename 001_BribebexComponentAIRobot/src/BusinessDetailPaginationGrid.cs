@@ -1,6 +1,5 @@
 using HSUCF.WPF.Controls;
 using HSUCF.WPF.Core;
-using HSUCF.WPF.NotificationServer;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

@@ -570,7 +570,7 @@ namespace Bribebex.Component.AIRobot {
             {
                 // The type given to EndBacktest must match the run that was started, which is a
                 // stock choice run with this id.
-                _Engine.EndBacktest(_BackTestID, BackTestType.StockChoose);
+                _Engine.EndBacktest(_BackTestID, BackTestType.StrategyStockChoose);
                 _BackTestID = null;
                 IsRunning = false;
             }
@@ -709,7 +709,7 @@ namespace Bribebex.Component.AIRobot {
         {
             this.Dispatcher.BeginInvoke(new Action(() =>
             {
-                if (e.ResultType == BackTestType.StockChoose)
+                if (e.ResultType == BackTestType.StrategyStockChoose)
                 {
                     // When ResultNo is -1, only the message is shown. IsRunning stays true and the
                     // back-test button is left as it was.
@@ -912,7 +912,7 @@ namespace Bribebex.Component.AIRobot {
                 string strategyName = AIRobotContext.StrategyDetailInfo.custom_strategy_name == null ? "锁定因子" : AIRobotContext.StrategyDetailInfo.custom_strategy_name;
                 var detail = new PopStrategyBackTestDetail(null,
                     AIRobotContext.StrategyDetailInfo,
-                    BackTestType.BackTest,
+                    BackTestType.StrategyBackTest,
                     items, null, strategyName, null, null)
                 {
                     WindowStartupLocation = WindowStartupLocation.CenterScreen

@@ -2,13 +2,7 @@ using Bribebex.Engine.AIRobot;
 using HSUCF.WPF.Controls;
 using System.Windows;
 using System.Windows.Controls;
-using IUVCommon;
-using IUVCommon.Models;
-using IUVCommon.Controls;
-using Bribebex.Engine.IUV;
-using IUVControls;
 using System.ComponentModel;
-using Bribebex.FastEngine.IUV;
 
 namespace Bribebex.Component.AIRobot
 {

@@ -1,8 +1,5 @@
 using HSUCF.WPF.Controls;
 using HSUCF.WPF.Core;
-using IUV.Common.Models;
-using IUV.Component.Quote.Widget.Chart.SimpleChart.Common;
-using IUV.Component.Quote.Widget.Chart.SimpleChart.Common.Common;
 using IUV.Core;
 using Newtonsoft.Json;
 using Bribebex.Engine.AIRobot;
@@ -140,9 +137,9 @@ namespace Bribebex.Component.AIRobot
 
             // MACHINE and any unrecognised or null type are treated the same as a strategy
             // backtest, so the detail window always gets a defined type.
-            if (backFacInfo.Result.backtest_type == "FACTOR_BACK_TEST_TOOL") bkType = BackTestType.FACTOR_BACK_TEST_TOOL;
-            else if (backFacInfo.Result.backtest_type == "STRATEGY_BACK_TEST_TOOL" || backFacInfo.Result.backtest_type == "MACHINE") bkType = BackTestType.STRATEGY_BACK_TEST_TOOL;
-            else bkType = BackTestType.STRATEGY_BACK_TEST_TOOL;
+            if (backFacInfo.Result.backtest_type == "FACTOR_BACK_TEST_TOOL") bkType = BackTestType.FactorBackTest;
+            else if (backFacInfo.Result.backtest_type == "STRATEGY_BACK_TEST_TOOL" || backFacInfo.Result.backtest_type == "MACHINE") bkType = BackTestType.StrategyBackTest;
+            else bkType = BackTestType.StrategyBackTest;
             // Return, drawdown and progress are passed as zero here rather than taken from the
             // row. Any figures the detail window shows come from its own data.
             var strategyInfo = new HisBackTestInfo

@@ -25,7 +25,7 @@ namespace Bribebex.Component.AIRobot
         /// 数据源
         /// </summary>
         public static readonly DependencyProperty DataSourceProperty
-            = DependencyProperty.Register("DataSource", typeof(ObservableCollection<HisBackTestViewModel>), typeof(StrategyBackTestList),
+            = DependencyProperty.Register("DataSource", typeof(ObservableCollection<HisBackTestViewModel>), typeof(StrategyBackTestListPagination),
             new PropertyMetadata(new ObservableCollection<HisBackTestViewModel>()));
         /// <summary>
         /// 数据源
@@ -292,15 +292,15 @@ namespace Bribebex.Component.AIRobot
             // so any unrecognised type opens as a strategy backtest.
             if (ret.Result.backtest_type == "backtest_type_a1" || ret.Result.backtest_type == "backtest_type_a2")
             {
-                backTestType = BackTestType.Factor;
+                backTestType = BackTestType.FactorBackTest;
             }
             else if (ret.Result.backtest_type == "backtest_type_b1" || ret.Result.backtest_type == "backtest_type_b2")
             {
-                backTestType = BackTestType.Strategy;
+                backTestType = BackTestType.StrategyBackTest;
             }
             else
             {
-                backTestType = BackTestType.Strategy;
+                backTestType = BackTestType.StrategyBackTest;
             }
 
             var info = new HisBackTestInfo();

@@ -3,7 +3,6 @@ using System.Collections.ObjectModel;
 using System.Windows;
 using System.Windows.Input;
 using IUV.Core;
-using IUV.Component.Quote.Util;
 using HSUCF.WPF.Core;
 using HSUCF.WPF.Controls;
 using System.ComponentModel;

@@ -1,12 +1,7 @@
 using System;
 using System.Text;
 using IUVCommon;
-using IUVCommon.Models;
-using IUVCommon.Controls;
-using Bribebex.Engine.IUV;
-using IUVControls;
 using System.ComponentModel;
-using Bribebex.FastEngine.IUV;
 using System.Windows;
 using Bribebex.Engine.AIRobot;
 using System.Collections.Concurrent;

@@ -1,7 +1,7 @@
 using System;
 using System.ComponentModel;
 using System.Windows;
-using System.Windows.Controls;using System.Windows.Controls.Primitives;using System.Windows.Input;using HSUCF.WPF.Controls;using IUV.Adapter.Quote;using HSUCF.WPF.Core;
+using System.Windows.Controls;using System.Windows.Controls.Primitives;using System.Windows.Input;using HSUCF.WPF.Controls;using HSUCF.WPF.Core;
 using IUV.Core;
 using Bribebex.Engine.AIRobot;
 namespace Bribebex.Component.AIRobot

@@ -8,7 +8,7 @@ namespace Bribebex.Component.AIRobot
 {
     
     [TemplatePart(Name = "Part_FundDetail", Type = typeof(FundDetailGrid))]
-    [TemplatePart(Name = "Part_EntrustDetail", Type = typeof(EntrustDetailGrid))]
+    [TemplatePart(Name = "Part_EntrustDetail", Type = typeof(EntrustDetailPaginationGrid))]
     [TemplatePart(Name = "PART_TabControl", Type = typeof(HsTabControl))]
     [TemplatePart(Name = "Part_BusinessDetail", Type = typeof(BusinessDetailPaginationGrid))]
     [TemplatePart(Name = "Part_PositionDetail", Type = typeof(PositionDetailPaginationGrid))]

@@ -259,11 +259,11 @@ namespace Bribebex.Component.AIRobot
                 strId = CustomStrategy.Id;
                 strCondition = $"确定启动策略：【{CustomStrategy.CustomStrategyName}】({cboFrequencySet.SelectedValue}模式)\r\n";
                 // Every risk element is sent, unchecked ones as "0", so the server receives the
-                // full set of keys.
+                // full set of keys, under the risk field names (risk_maN_up is sent as indus_maN_up).
                 foreach (var elment in AIRobotContext.RemoveRiskElementCollection)
                 {
                     TradeFactorKeyValue trade = new TradeFactorKeyValue();
-                    trade.Key = elment.ElementKey;
+                    trade.Key = elment.ElementKey.Replace("risk_", "indus_");
                     if (elment.IsChecked)
                     {
                         // strItems stays null when nothing is checked, which is what suppresses
@@ -304,7 +304,7 @@ namespace Bribebex.Component.AIRobot
                             MessageBoxResult result = HsMessageBox.Show("Required conditions are not checked. Check them all?", title, MessageBoxButton.OKCancel);
                             if (result == MessageBoxResult.OK)
                             {
-                                AIRobotContext.Publish(AIRobotPanel.AIRobotTrade, AIRobotOperation.FundAllotAllCheck);
+                                AIRobotContext.Publish(AIRobotPanel.AIRobotTrade, AIRobotOperation.FundAllotAllCheck, null);
                             }
                             return;
                         }

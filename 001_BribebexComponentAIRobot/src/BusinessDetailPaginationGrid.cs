@@ -155,8 +155,8 @@ namespace Bribebex.Component.AIRobot
                 else
                 {
                     MsgModel requestHis = new MsgModel();
-                    // Only the picked date's four-digit year is sent as nDate.
-                    requestHis.nDate = int.Parse(PART_PickerQueryDate.Value?.ToString("yyyy"));
+                    // The picked date is sent as a yyyyMMdd number in nDate.
+                    requestHis.nDate = int.Parse(PART_PickerQueryDate.Value?.ToString("yyyyMMdd"));
                     requestHis.strType = "all_index";
                     AIRobotContext.Publish(AIRobotPanel.AITradeQuery, AIRobotOperation.QueryHis, requestHis);
                 }

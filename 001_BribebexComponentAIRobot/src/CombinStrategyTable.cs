@@ -570,7 +570,7 @@ namespace Bribebex.Component.AIRobot {
             {
                 // The type given to EndBacktest must match the run that was started, which is a
                 // stock choice run with this id.
-                _Engine.EndBacktest(_BackTestID, BackTestType.StrategyStockChoose);
+                _Engine.EndBacktest(_BackTestID, BackTestType.FactorStockChoose);
                 _BackTestID = null;
                 IsRunning = false;
             }
@@ -709,7 +709,7 @@ namespace Bribebex.Component.AIRobot {
         {
             this.Dispatcher.BeginInvoke(new Action(() =>
             {
-                if (e.ResultType == BackTestType.StrategyStockChoose)
+                if (e.ResultType == BackTestType.FactorStockChoose)
                 {
                     // When ResultNo is -1, only the message is shown. IsRunning stays true and the
                     // back-test button is left as it was.
@@ -912,7 +912,7 @@ namespace Bribebex.Component.AIRobot {
                 string strategyName = AIRobotContext.StrategyDetailInfo.custom_strategy_name == null ? "锁定因子" : AIRobotContext.StrategyDetailInfo.custom_strategy_name;
                 var detail = new PopStrategyBackTestDetail(null,
                     AIRobotContext.StrategyDetailInfo,
-                    BackTestType.StrategyBackTest,
+                    BackTestType.FactorBackTest,
                     items, null, strategyName, null, null)
                 {
                     WindowStartupLocation = WindowStartupLocation.CenterScreen
@@ -927,6 +927,19 @@ namespace Bribebex.Component.AIRobot {
                 
             });
             
+            // 选股：以已保存的策略组合（因子）按截至昨日的一周启动一次选股，结果由 HandlerEngineNotify 处理
+            StockChooseCommand = new RelayCommand(() =>
+            {
+                BackTestInfo info = new BackTestInfo() { factor_id = AIRobotContext.StrategyDetailInfo.factor_id, testType = "--->--", start_date = DateTime.Now.AddDays(-7).ToString("yyyyMMdd"), end_date = DateTime.Now.AddDays(-1).ToString("yyyyMMdd"), frequency = "1d" };
+                var rs = _Engine.StartBacktest(info, BackTestType.FactorStockChoose);
+                if (rs != null)
+                {
+                    _BackTestID = rs.Result.backtest_id;
+                    IsRunning = true;
+                    _btnBackTest.IsEnabled = false;
+                }
+            });
+
             // Removes the row, then resets its field in StrategyDetailInfo and tells the other
             // panels. If no row matches, the remove does nothing, but the field is still reset and
             // the message still sent.

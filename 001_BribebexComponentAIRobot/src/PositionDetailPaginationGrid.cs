@@ -467,7 +467,7 @@ namespace Bribebex.Component.AIRobot
                         }                        
                     }
                 }
-                else if(operation == AIRobotOperation.PTradeAIDealError)
+                else if(operation == AIRobotOperation.PTradeAIPositionError)
                 {
                     //清空当前的交易持仓记录
                     DataSource.Clear();

@@ -134,10 +134,11 @@ namespace Bribebex.Component.AIRobot
         void OnCombinOperating(AIRobotOperation operation, object e)
         {
             // When an option is removed from the combined view, the matching tick is cleared here
-            // too. A payload that is not a string yields a null key and matches nothing.
+            // too. The view sends the risk field name (indus_maN_up), which is this table's
+            // risk_maN_up key; a payload that is not a string yields a null key and matches nothing.
             if (operation == AIRobotOperation.RiskReduce)
             {
-                string key = e as string;
+                string key = (e as string)?.Replace("indus_", "risk_");
                 foreach (var element in DataSource)
                 {
                     if (element.ElementKey == key)
@@ -240,7 +241,7 @@ namespace Bribebex.Component.AIRobot
                 {
                     // Convert.ToBoolean throws on text other than "True"/"False" in any letter
                     // case and returns false for null.
-                    element.IsChecked = Convert.ToBoolean(userConfig[item.Key].GetAttribute("value"));
+                    element.IsChecked = Convert.ToBoolean(userConfig[item.Key].GetAttribute(AIRobotString.Config.Value));
                 }
                 else
                 {

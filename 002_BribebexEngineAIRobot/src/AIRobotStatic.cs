@@ -47,9 +47,9 @@ namespace Bribebex.Engine.AIRobot
         public static AccountType accountType = AccountType.AccountType_PT;
 
         /// <summary>
-        /// 未设置的数值
+        /// 未设置的数值（新建的策略各项均为0，即未设置）
         /// </summary>
-        public static decimal default_value_decimal = -1m;
+        public static decimal default_value_decimal = 0m;
 
         /// <summary>
         /// 查询类接口是否使用 POST（否则 GET）

@@ -134,8 +134,9 @@ namespace Bribebex.Component.AIRobot.View
                 pnlJObject.Add("benchmark_period_return.data", new JArray(mDetails.Select(a => (a.benchmark_period_return * 100).ToString("f4")).ToArray()));
                 pnlJObject.Add("deviation.data", new JArray(mDetails.Select(a => ((a.algorithm_period_return - a.benchmark_period_return) * 100).ToString("f4")).ToArray()));
                 pnlJObject.Add("pnl.data", new JArray(mDetails.Select(a => a.pnl.ToString("f4")).ToArray()));
-                pnlJObject.Add("pnl_up.data", new JArray(mDetails.Select(a => a.pnl_up.ToString("f4")).ToArray()));
-                pnlJObject.Add("pnl_down.data", new JArray(mDetails.Select(a => a.pnl_down.ToString("f4")).ToArray()));
+                // 与回测明细相同：盈亏分为非负与负两组，0 计入盈利
+                pnlJObject.Add("pnl_up.data", new JArray(mDetails.Select(a => (a.pnl >= 0m ? a.pnl : 0m).ToString("f4")).ToArray()));
+                pnlJObject.Add("pnl_down.data", new JArray(mDetails.Select(a => (a.pnl < 0m ? a.pnl : 0m).ToString("f4")).ToArray()));
                 pnlJObject.Add("buy_amount.data", new JArray(mDetails.Select(a => a.transactions == null ? 0 : a.transactions.Where(o => o.business_direction == "buy").Sum(o => (long)o.business_amount)).ToArray()));
                 pnlJObject.Add("sell_amount.data", new JArray(mDetails.Select(a => a.transactions == null ? 0 : a.transactions.Where(o => o.business_direction == "sell").Sum(o => (long)o.business_amount)).ToArray()));
 

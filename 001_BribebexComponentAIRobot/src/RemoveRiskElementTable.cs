@@ -286,6 +286,16 @@ namespace Bribebex.Component.AIRobot
                     AIRobotContext.Publish(AIRobotPanel.RiskElement, AIRobotOperation.Change,
                         AIRobotContext.StrategyDetailInfo.risk);
                 });
+
+            // Options ticked from the user config are applied as a tick applies them, so the
+            // shared strategy and the other panels start with them.
+            foreach (var element in DataSource)
+            {
+                if (element.IsChecked)
+                {
+                    CheckCommand.Execute(element);
+                }
+            }
         }
     }
 

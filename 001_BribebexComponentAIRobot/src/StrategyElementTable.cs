@@ -160,8 +160,17 @@ namespace Bribebex.Component.AIRobot
                 }
                 DataSource.Add(vm);
             }
-            SaveCommand = new RelayCommand(()=> { });
+            SaveCommand = new RelayCommand(SaveStrategyElement);
             CheckCommand = new RelayCommand<StrategyElementVm>(StrategyCheckCommand);
+            // Rows ticked from the user config are applied as a tick applies them, so the shared
+            // strategy and the other panels start with them.
+            foreach (StrategyElementVm vm in DataSource)
+            {
+                if (vm.IsChecked)
+                {
+                    CheckCommand.Execute(vm);
+                }
+            }
         }
 
         private void Notify_AIRobotClose(AIRobotOperation op, object param)

@@ -140,6 +140,15 @@ namespace Bribebex.Component.AIRobot
             // The command is created only after the rows exist, so a tick cannot reach the handler
             // while the list is still being built.
             CheckCommand = new RelayCommand<StrategyFundAllotVm>(CheckCommandAction);
+            // Rows ticked from the user config are applied as a tick applies them, so the shared
+            // strategy and the other panels start with them.
+            foreach (StrategyFundAllotVm dataSourceModel in DataSource)
+            {
+                if (dataSourceModel.IsChecked)
+                {
+                    CheckCommand.Execute(dataSourceModel);
+                }
+            }
         }
 
         /// <summary>

@@ -180,7 +180,7 @@ namespace Bribebex.StrategyServer
             };
             run.Name = (factor ? "因子回测 " : "策略回测 ") + run.Id;
             c.User.Runs.Add(run);
-            return Reply.Ok(new BackTestIdlInfo { backtest_id = run.Id, date = new[] { c["start_date"], c["end_date"] } });
+            return Reply.Ok(new BackTestIdlInfo { backtest_id = run.Id, date = Market.Days(start, end, run.Frequency).Select(d => d.ToString("yyyy-MM-dd")).ToArray() });
         }
 
         /// <summary>
@@ -290,13 +290,13 @@ namespace Bribebex.StrategyServer
         }
 
         /// <summary>
-        /// 历史回测（已启动的，最新的在前），position 为页码，每页 10 条
+        /// 历史回测（已启动的，最新的在前），position 为页码，每页 50 条
         /// </summary>
         private string HisList(Call c)
         {
             List<BackTestRun> runs = c.User.Runs.Where(r => r.Started).Reverse().ToList();
             int page = Math.Max(1, (int)c.Number("position", 1));
-            List<HisBackTestInfo> rows = runs.Skip((page - 1) * 10).Take(10).Select(r => r.History()).ToList();
+            List<HisBackTestInfo> rows = runs.Skip((page - 1) * 50).Take(50).Select(r => r.History()).ToList();
             return Reply.List(rows, new HisBackTestListInfo { backtest_list = rows, total_bars = runs.Count });
         }
 
@@ -309,7 +309,7 @@ namespace Bribebex.StrategyServer
             }
             return Reply.Ok(new BackTestFactorInfo
             {
-                date = new[] { run.StartDate.ToString("yyyyMMdd"), run.EndDate.ToString("yyyyMMdd") },
+                date = Market.Days(run.StartDate, run.EndDate, run.Frequency).Select(d => d.ToString("yyyy-MM-dd")).ToArray(),
                 factor_id_list = run.FactorId ?? string.Empty,
                 backtest_type = run.Kind
             });

@@ -183,12 +183,12 @@ namespace Bribebex.StrategyServer
         }
 
         /// <summary>
-        /// 用户最近一次实盘及其状态
+        /// 用户最近一次实盘及其状态；没有实盘时为已停止、没有编号
         /// </summary>
         private string TradeInfo(Call c)
         {
             TradeRun trade = c.User.Trades.LastOrDefault();
-            return Reply.Ok(trade == null ? null : new StrategyTradeInfo { trade_id = trade.Id, frequency = trade.Frequency, trade_status = trade.Status });
+            return Reply.Ok(trade == null ? new StrategyTradeInfo { trade_status = StrategyTradeStatus.Stop } : new StrategyTradeInfo { trade_id = trade.Id, frequency = trade.Frequency, trade_status = trade.Status });
         }
 
         private string TradeLog(Call c)
@@ -204,7 +204,7 @@ namespace Bribebex.StrategyServer
         }
 
         /// <summary>
-        /// 委托、成交、持仓列表：按日期（yyyyMMdd，0 或空为全部）过滤，position 为页码，每页 20 条
+        /// 委托、成交、持仓列表：按日期（yyyyMMdd，0 或空为全部）过滤，position 为页码，每页 50 条
         /// </summary>
         private string TradePage<T>(Call c, Func<TradeRun, List<T>> rows, Func<T, DateTime> time, Func<List<T>, int, object> wrap)
         {
@@ -216,7 +216,7 @@ namespace Bribebex.StrategyServer
             string date = (c["date"] ?? string.Empty).Replace("-", string.Empty);
             List<T> day = rows(trade).Where(r => date.Length == 0 || date == "0" || time(r).ToString("yyyyMMdd") == date).ToList();
             int page = Math.Max(1, (int)c.Number("position", 1));
-            List<T> part = day.Skip((page - 1) * 20).Take(20).ToList();
+            List<T> part = day.Skip((page - 1) * 50).Take(50).ToList();
             return Reply.List(part, wrap(part, day.Count));
         }
 

@@ -242,8 +242,6 @@ namespace Bribebex.StrategyServer
             factor.user_id = c["userid"];
             factor.factor_id = factorId;
             factor.factor_name = c["factor_name"];
-            factor.custom_strategy_id = factorId;
-            factor.custom_strategy_name = factor.factor_name;
             if (!string.IsNullOrEmpty(c["model_id_list"]))
             {
                 factor.model_id_list.AddRange(c["model_id_list"].Split(','));

@@ -927,7 +927,8 @@ namespace Bribebex.Component.AIRobot {
                 
             });
             
-            // 选股：以已保存的策略组合（因子）按截至昨日的一周、回测的默认初始资金启动一次选股，结果由 HandlerEngineNotify 处理
+            // Starts one stock choice for the saved factor over the week up to yesterday, with the
+            // backtest's default start balance. HandlerEngineNotify handles the result.
             StockChooseCommand = new RelayCommand(() =>
             {
                 BackTestInfo info = new BackTestInfo() { factor_id = AIRobotContext.StrategyDetailInfo.factor_id, testType = "--->--", start_date = DateTime.Now.AddDays(-7).ToString("yyyyMMdd"), end_date = DateTime.Now.AddDays(-1).ToString("yyyyMMdd"), frequency = "1d", start_balance = "100000" };

@@ -129,8 +129,12 @@ namespace Bribebex.Engine.AIRobot
         private void StartQueryTimer()
         {
             // The null check matters because StopImportTimer may already have disposed and cleared
-            // the timer.
-            BackTestTimer?.Change(2000, Timeout.Infinite);
+            // the timer; EndBacktest can also dispose it between the check and the call.
+            try
+            {
+                BackTestTimer?.Change(2000, Timeout.Infinite);
+            }
+            catch (ObjectDisposedException) { }
         }
 
         /// <summary>
@@ -175,6 +179,12 @@ namespace Bribebex.Engine.AIRobot
             else
             {
                 rs = AIRobotStatic.Api.StrategyBackTestQry(BackTestId, offset);
+            }
+            // EndBacktest may have stopped the run while this query was out; its final result has
+            // already been raised.
+            if (!_isImporting)
+            {
+                return;
             }
             string info = null;
             int no = 0;
@@ -280,6 +290,10 @@ namespace Bribebex.Engine.AIRobot
                 return null;
             }
             _backTestType = type;
+            // A new run polls at the new-run pace and reads the live logs, whatever an earlier
+            // ContinueBacktest set.
+            Interval = 10000;
+            is_back_test_continue = false;
             AIRobotApiResult<BackTestIdlInfo> rs = null;
             if(_backTestType == BackTestType.FactorBackTest || _backTestType == BackTestType.FactorStockChoose)
             {

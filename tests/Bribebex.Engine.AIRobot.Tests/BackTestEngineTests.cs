@@ -128,7 +128,8 @@ namespace Bribebex.Engine.AIRobot.Tests
                 for (int i = 0; i < 50 && (after == null || after.ErrorInfo != "回测已终止"); i++)
                 {
                     Thread.Sleep(100);
-                    after = AIRobotStatic.Api.StrategyBackTestQry(backtestId, "0");
+                    // 从全部明细之后查询：不取走明细（终止前已取走的明细在终止后仍会返回）
+                    after = AIRobotStatic.Api.StrategyBackTestQry(backtestId, "1000");
                 }
                 Assert.Equal(1, after.ErrorNo);
                 Assert.Equal("回测已终止", after.ErrorInfo);
@@ -155,6 +156,11 @@ namespace Bribebex.Engine.AIRobot.Tests
                 string[] events = recorder.WaitEnd(15);
                 Assert.Equal(new[] { "message:开始进行回测任务继续处理！", "message:策略进度", "result:3", "message:检测到后台报错：回测完成", "end:3" }, events.Where(e => e != "log"));
                 Assert.Contains("log", events);
+
+                // 之后在同一引擎上开始的新回测按新回测的节奏：20 秒后才第一次查询结果
+                Assert.NotNull(recorder.Engine.StartBacktest(Info("20240102", "20240103", "100000"), BackTestType.StrategyBackTest));
+                Thread.Sleep(5000);
+                Assert.Equal(events.Count(e => e != "log"), recorder.Snapshot().Count(e => e != "log"));
             }
         }
 

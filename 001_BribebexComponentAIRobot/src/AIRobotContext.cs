@@ -408,7 +408,8 @@ namespace Bribebex.Component.AIRobot
 
         /// <summary>
         /// Lazily creates the aggregate for a symbol under the same lock as RegisterPublish, so two
-        /// publishers of a new symbol share one aggregate.
+        /// publishers of a new symbol share one aggregate. Like RegisterPublish, a new aggregate
+        /// marks a replay as pending, so observers stored for its symbol get attached.
         /// </summary>
         private static OperationAggregate<object> GetOrCreateAggregate<T>(T symbol)
         {
@@ -416,6 +417,7 @@ namespace Bribebex.Component.AIRobot
             {
                 if (!m_ViewModelMessageCenterDictionary.ContainsKey(symbol))
                 {
+                    m_forbidReNotify = true;
                     m_ViewModelMessageCenterDictionary.Add(symbol, CreateOperationAggregate(symbol));
                 }
                 return m_ViewModelMessageCenterDictionary[symbol];
@@ -704,13 +706,15 @@ namespace Bribebex.Component.AIRobot
         public static void Publish(object symbol, AIRobotOperation operation, object message)
         {
             // A null symbol is silently ignored. A symbol that was never registered gets an
-            // aggregate created on demand.
+            // aggregate created on demand, before the replay, so its stored observers hear this
+            // message.
             if (symbol == null)
             {
                 return;
             }
+            OperationAggregate<object> aggregate = GetOrCreateAggregate(symbol);
             ReNotifyObservers();
-            GetOrCreateAggregate(symbol).Publish(operation, message);
+            aggregate.Publish(operation, message);
         }
         /// <summary>
         /// 发布消息
@@ -723,8 +727,9 @@ namespace Bribebex.Component.AIRobot
             {
                 return;
             }
+            OperationAggregate<object> aggregate = GetOrCreateAggregate(symbol);
             ReNotifyObservers();
-            GetOrCreateAggregate(symbol).Publish(AIRobotOperation.None, message);
+            aggregate.Publish(AIRobotOperation.None, message);
         }
         /// <summary>
         /// 订阅消息
@@ -753,7 +758,15 @@ namespace Bribebex.Component.AIRobot
         /// <param name="ob"></param>
         public static void RemoveObserver(NotifyEventHandler ob)
         {
-            // Detaches the handler from every aggregate, whatever symbol it was added for.
+            // Detaches the handler from every aggregate, whatever symbol it was added for, and drops
+            // it from the stored observers so a later replay does not attach it again.
+            if (m_EventObserver != null)
+            {
+                foreach (var oItem in m_EventObserver.Values)
+                {
+                    oItem.RemoveAll(a => a == ob);
+                }
+            }
             if (m_ViewModelMessageCenterDictionary == null || m_ViewModelMessageCenterDictionary.Count <= 0)
             {
                 return;

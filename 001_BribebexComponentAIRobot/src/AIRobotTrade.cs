@@ -213,6 +213,10 @@ namespace Bribebex.Component.AIRobot
             // touching a disposed timer.
             timerGetStrategyTradeInfo?.Dispose();
             timerGetStrategyTradeInfo = null;
+            // The observers added in OnApplyTemplate are removed, so the context no longer calls
+            // this panel.
+            AIRobotContext.RemoveObserver(OnCustomStrategyChanged);
+            AIRobotContext.RemoveObserver(OnStrategyGridChanged);
         }
 
         public override void OnApplyTemplate()
@@ -252,7 +256,7 @@ namespace Bribebex.Component.AIRobot
             string strItems = null, strCondition = null, strId = null, title = null;
             List<Bribebex.Engine.AIRobot.TradeFactorKeyValue> listParam = new List<TradeFactorKeyValue>();
             // A checked custom strategy takes precedence; otherwise the fund allocation conditions
-            // are used and strId stays null.
+            // are used, unless fund allocation is switched off, and strId stays null.
             if (CustomStrategy != null && CustomStrategy.IsChecked)
             {
                 title = "Start strategy";
@@ -285,8 +289,13 @@ namespace Bribebex.Component.AIRobot
             //设置了策略资金分配
             else
             {
+                // With fund allocation switched off there is nothing to start.
                 if (StrategyGridEnable == false)
+                {
                     title = "Start fund allocation (disabled)";
+                    HsMessageBox.Show("Fund allocation is switched off.", title);
+                    return;
+                }
                 else
                     title = "Start fund allocation";
                 var collection = AIRobotContext.StrategyFundAllotCollection;

@@ -8,8 +8,8 @@ namespace Bribebex.Component.AIRobot
     public class BackTestConentDetail : IUV.Core.ComponentBase
     {
         /// <summary>
-        /// The default collection in the metadata is a single instance shared by every
-        /// BackTestConentDetail that never sets DataSource.
+        /// Each BackTestConentDetail gets its own collection in the constructor, so the
+        /// default in the metadata is never shared.
         /// </summary>
         public static readonly DependencyProperty DataSourceProperty =
           DependencyProperty.Register("DataSource", typeof(System.Collections.ObjectModel.ObservableCollection<ContentDetailVm>), typeof(BackTestConentDetail)
@@ -49,6 +49,11 @@ namespace Bribebex.Component.AIRobot
         static BackTestConentDetail()
         {
             DefaultStyleKeyProperty.OverrideMetadata(typeof(BackTestConentDetail), new FrameworkPropertyMetadata(typeof(BackTestConentDetail)));
+        }
+
+        public BackTestConentDetail()
+        {
+            DataSource = new ObservableCollection<ContentDetailVm>();
         }
 
         public override void OnApplyTemplate()

@@ -296,10 +296,10 @@ namespace Bribebex.Component.AIRobot
             newInfo.factor_id = info.factor_id;
             newInfo.factor_name = info.factor_name;
 
-            // Clearing these is what makes InitBacktestingDetail take the isGuid branch below
-            // rather than the custom-strategy branch.
-            newInfo.custom_strategy_id = null;
-            newInfo.custom_strategy_name = null;
+            // A custom strategy makes InitBacktestingDetail take the custom-strategy branch, and
+            // its id is sent as the backtest's strategy_id.
+            newInfo.custom_strategy_id = info.custom_strategy_id;
+            newInfo.custom_strategy_name = info.custom_strategy_name;
             
             //策略
             newInfo.strategy.circulation = info.strategy.circulation;
@@ -1115,11 +1115,10 @@ namespace Bribebex.Component.AIRobot
                     pnlJObject.Add("pnl.data", new JArray(result.Details.Select(a => a.pnl.ToString("f4")).ToArray()));
                     pnlJObject.Add("pnl_up.data", new JArray(result.Details.Select(a => a.pnl_up.ToString("f4")).ToArray()));
                     pnlJObject.Add("pnl_down.data", new JArray(result.Details.Select(a => a.pnl_down.ToString("f4")).ToArray()));
-                    // Daily bought and sold share counts are summed as long. This needs
-                    // transactions to be non-null for every detail; otherwise the whole chart
-                    // update is skipped by the catch.
-                    pnlJObject.Add("buy_amount.data", new JArray(result.Details.Select(a => a.transactions.Where(o => o.business_direction == "buy").Sum(o => (long)o.business_amount)).ToArray()));
-                    pnlJObject.Add("sell_amount.data", new JArray(result.Details.Select(a => a.transactions.Where(o => o.business_direction == "sell").Sum(o => (long)o.business_amount)).ToArray()));
+                    // Daily bought and sold share counts are summed as long. A day without a
+                    // transaction list counts as no trades.
+                    pnlJObject.Add("buy_amount.data", new JArray(result.Details.Select(a => (a.transactions ?? Enumerable.Empty<BackTestTransactionInfo>()).Where(o => o.business_direction == "buy").Sum(o => (long)o.business_amount)).ToArray()));
+                    pnlJObject.Add("sell_amount.data", new JArray(result.Details.Select(a => (a.transactions ?? Enumerable.Empty<BackTestTransactionInfo>()).Where(o => o.business_direction == "sell").Sum(o => (long)o.business_amount)).ToArray()));
 
                     #region 输出到DataWebBrowser
                     // The chart is pushed only once the embedded browser has finished
@@ -1156,7 +1155,7 @@ namespace Bribebex.Component.AIRobot
                             tradeDetailCollection.Add(vm);
                         }
 
-                        foreach (var t in item.transactions)
+                        foreach (var t in item.transactions ?? Enumerable.Empty<BackTestTransactionInfo>())
                         {
                             // For each day, non-buy rows are added before buy rows. The win/loss
                             // pass above depends on this order: a same-day sale closes the earlier
@@ -1182,7 +1181,7 @@ namespace Bribebex.Component.AIRobot
 
                         // The buys for the same day go after its sales (see the ordering rule
                         // above).
-                        foreach (var t in item.transactions)
+                        foreach (var t in item.transactions ?? Enumerable.Empty<BackTestTransactionInfo>())
                         {
                             if (t.business_direction == "buy")
                             {

@@ -68,6 +68,9 @@ namespace Bribebex.Component.AIRobot
         public BusinessDetailGrid()
         {
             this.mUserAccount = null;
+            // Each grid has its own rows and starts on the day it is created.
+            this.DataSource = new ObservableCollection<StrategyTradeBusinessViewModel>();
+            this.QueryDate = DateTime.Now;
 
             loopTimer?.Dispose();
             // Created disarmed, with infinite due time and period, so no query runs until
@@ -85,8 +88,7 @@ namespace Bribebex.Component.AIRobot
         [Browsable(true)]
         public ObservableCollection<StrategyTradeBusinessViewModel> DataSource
         {
-            // Unless set, this is the metadata default, one collection that every instance of this
-            // control shares.
+            // The constructor gives each instance its own collection.
             get { return (ObservableCollection<StrategyTradeBusinessViewModel>)GetValue(DataSourceProperty); }
             set { SetValue(DataSourceProperty, value); }
         }
@@ -134,8 +136,8 @@ namespace Bribebex.Component.AIRobot
         {
             // One-shot: the period is infinite, so each callback has to re-arm the timer itself.
             // Calling this again before it fires moves the due time instead of adding a second
-            // query.
-            loopTimer.Change(dueTime, System.Threading.Timeout.Infinite);
+            // query. After Dispose the timer is null and nothing is armed.
+            loopTimer?.Change(dueTime, System.Threading.Timeout.Infinite);
         }
 
         /// <summary>
@@ -145,8 +147,10 @@ namespace Bribebex.Component.AIRobot
         private void loopTimer_TimeOutCallback(object state)
         {
             // Runs on a thread-pool thread, so the remote query does not block the UI. The date is
-            // sent as eight digits, year then month then day.
-            var ret = AIRobotStatic.Api.StrategyTradeBusinessInfoQry(this.mUserAccount, this.QueryDate.ToString("yyyyMMdd"), 1);
+            // a dependency property, so it is read on the UI thread, and sent as eight digits,
+            // year then month then day.
+            string queryDate = this.Dispatcher.Invoke(() => this.QueryDate.ToString("yyyyMMdd"));
+            var ret = AIRobotStatic.Api.StrategyTradeBusinessInfoQry(this.mUserAccount, queryDate, 1);
             // The prompt and the bound collection belong to the UI thread, so all results are
             // applied through the dispatcher.
             this.Dispatcher.BeginInvoke(new Action(() =>
@@ -163,8 +167,8 @@ namespace Bribebex.Component.AIRobot
 
                 var stBus = ret.Result;
                 var list = stBus.transactions;
-                // Only a null list counts as no data. An empty list clears the prompt, adds no
-                // rows and leaves the grid as it was.
+                // Only a null list counts as no data, and leaves the grid as it was. An empty list
+                // clears the prompt and the grid.
                 if (list == null)
                 {
                     this.QueryPrompt = "查询无数据";
@@ -172,6 +176,8 @@ namespace Bribebex.Component.AIRobot
                     return;
                 }
 
+                // Each answer holds the day's full list, so it replaces the rows shown.
+                this.DataSource.Clear();
                 int count = list.Count;
                 StrategyTradeBusinessInfo item = null;
                 StrategyTradeBusinessViewModel model = null;
@@ -189,8 +195,6 @@ namespace Bribebex.Component.AIRobot
                         stock_code = item.stock_code,
                         stock_name = item.stock_name,
                     };
-                    // Rows are appended to what is already there. The collection is only cleared
-                    // when the control is loaded.
                     this.DataSource.Add(model);
                 }
 
@@ -206,8 +210,9 @@ namespace Bribebex.Component.AIRobot
         public void Dispose()
         {
             // Stops further callbacks. A result already queued on the dispatcher can still be
-            // applied.
-            loopTimer.Dispose();
+            // applied, but no longer re-arms the timer.
+            loopTimer?.Dispose();
+            loopTimer = null;
         }
 
         /// <summary>

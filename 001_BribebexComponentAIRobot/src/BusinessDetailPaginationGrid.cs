@@ -105,6 +105,8 @@ namespace Bribebex.Component.AIRobot
 
         public BusinessDetailPaginationGrid()
         {
+            // Each grid has its own rows.
+            DataSource = new ObservableCollection<StrategyTradeBusinessViewModel>();
             // Contract changes and incoming trade lists arrive through these observers. Queries go
             // out on the AITradeQuery channel registered below.
             AIRobotContext.AddObserver(AIRobotPanel.AIRobotTrade, ContractChanged);

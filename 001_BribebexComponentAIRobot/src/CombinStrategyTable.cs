@@ -564,8 +564,16 @@ namespace Bribebex.Component.AIRobot {
         /// </summary>
         public void Dispose()
         {
+            // The observers added in OnApplyTemplate are removed, so the context no longer calls
+            // this panel.
+            AIRobotContext.RemoveObserver(HandlerModelElementChange);
+            AIRobotContext.RemoveObserver(HandlerStrategyElementChange);
+            AIRobotContext.RemoveObserver(HandlerRiskElementChange);
+            AIRobotContext.RemoveObserver(HandlerEntrustElementChange);
+            AIRobotContext.RemoveObserver(HandlerStrategyGridChange);
+            AIRobotContext.RemoveObserver(HandlerCustomStrategyChange);
             // Ends the run only while one is active. When nothing is running there is no
-            // _BackTestID, so Dispose does nothing.
+            // _BackTestID.
             if (IsRunning)
             {
                 // The type given to EndBacktest must match the run that was started, which is a
@@ -623,12 +631,15 @@ namespace Bribebex.Component.AIRobot {
                     return;
                 }
 
-                // Checking a custom strategy rebuilds the rows but, unlike the other branches,
-                // leaves _IsChanged and _LastFactorID as they are.
+                // Checking a custom strategy changes the settings too, so the back test saves them
+                // as a new factor.
                 if (dd.IsChecked)
                 {
                     AIRobotContext.StrategyDetailInfo.custom_strategy_id = dd.Id;
                     AIRobotContext.StrategyDetailInfo.custom_strategy_name = dd.CustomStrategyName;
+
+                    _IsChanged = true;
+                    _LastFactorID = null;
                     this.NotifyChange();
                 }
                 else
@@ -770,8 +781,8 @@ namespace Bribebex.Component.AIRobot {
             _Engine.StockChooseEvent -= HandlerEngineNotify;
             _Engine.StockChooseEvent += HandlerEngineNotify;
 
-            // The observers are added again on each template application, and Dispose does not
-            // remove them.
+            // The observers are added again on each template application (the context attaches
+            // each handler once), and Dispose removes them.
             AIRobotContext.AddObserver(AIRobotPanel.Model, HandlerModelElementChange);
             AIRobotContext.AddObserver(AIRobotPanel.StrategyElement, HandlerStrategyElementChange);
             AIRobotContext.AddObserver(AIRobotPanel.RiskElement, HandlerRiskElementChange);
@@ -1095,6 +1106,7 @@ namespace Bribebex.Component.AIRobot {
             // factor_id, unless a StrategyQuery has loaded a saved factor, which clears the flag
             // and records its id.
             this._IsChanged = true;
+            this.DataSource = new ObservableCollection<CombinStrategyViewModel>();
         }
 
         static CombinStrategyTable()

@@ -56,6 +56,11 @@ namespace Bribebex.Component.AIRobot
                 new FrameworkPropertyMetadata(typeof(CustomStrategyTable)));
         }
 
+        public CustomStrategyTable()
+        {
+            DataSource = new ObservableCollection<CustomStrategyVm>();
+        }
+
         public override void OnApplyTemplate()
         {
             base.OnApplyTemplate();

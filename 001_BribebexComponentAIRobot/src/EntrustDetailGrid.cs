@@ -200,6 +200,9 @@ namespace Bribebex.Component.AIRobot
         {
 
             UserId = null;
+            // Each grid has its own rows and starts on the day it is created.
+            DataSource = new ObservableCollection<StrategyTradeEntrustViewModel>();
+            QueryDate = DateTime.Now;
 
             _t?.Dispose();
             // The timer starts disarmed (due time and period -1) and only ever fires once per
@@ -211,11 +214,11 @@ namespace Bribebex.Component.AIRobot
         /// <summary>
         /// Schedules one load after dueTime milliseconds with no repeat period. Calling it again
         /// replaces any pending due time, so a 1000 ms request overrides a pending 30000 ms wait
-        /// and vice versa.
+        /// and vice versa. After Dispose the timer is null and nothing is armed.
         /// </summary>
         public void LoopTimer(int dueTime = 30000)
         {
-            _t.Change(dueTime: dueTime, period: -1);
+            _t?.Change(dueTime: dueTime, period: -1);
         }
 
         /// <summary>
@@ -228,11 +231,13 @@ namespace Bribebex.Component.AIRobot
         }
 
         /// <summary>
-        /// Stops further timer callbacks; a load already queued on the Dispatcher can still run.
+        /// Stops further timer callbacks; a load already queued on the Dispatcher can still run,
+        /// but no longer re-arms the timer.
         /// </summary>
         public void Dispose()
         {
-            _t.Dispose();
+            _t?.Dispose();
+            _t = null;
         }
 
         public override void OnApplyTemplate()
@@ -271,7 +276,7 @@ namespace Bribebex.Component.AIRobot
 
             var list = o.Result.orders;
             // A null order list is reported as empty; a list with zero items shows no message and
-            // adds no rows.
+            // empties the grid.
             if (list == null)
             {
                 this.QueryPrompt = "结果集为空!";
@@ -280,6 +285,8 @@ namespace Bribebex.Component.AIRobot
                 return;
             }
 
+            // Each answer holds the day's full list, so it replaces the rows shown.
+            DataSource.Clear();
             int _count = list.Count;
             StrategyTradeEntrustInfo _item = null;
             StrategyTradeEntrustViewModel _model = null;
@@ -299,8 +306,7 @@ namespace Bribebex.Component.AIRobot
                 _model.stock_code = _item.stock_code;
                 _model.stock_name = _item.stock_name;
 
-                // Rows are appended to the existing collection in the order the server returned
-                // them.
+                // Rows are added in the order the server returned them.
                 DataSource.Add(_model);
 
 

@@ -165,6 +165,8 @@ namespace Bribebex.Component.AIRobot
         {
             this._QueryDate = DateTime.Today;
             intLastDate = 1;
+            // Each grid has its own rows.
+            DataSource = new ObservableCollection<StrategyTradeEntrustViewModel>();
             //订阅交易客户端上下文同步事件
             AIRobotContext.AddObserver(AIRobotPanel.AIRobotTrade, OnAIRobotTradeSwitch);
 
@@ -557,6 +559,13 @@ namespace Bribebex.Component.AIRobot
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void AllWithDrawCommandClicked()
         {
+            // As with a single cancel, no request goes out before a trading account is logged in.
+            if (tradeUid == null)
+            {
+                HsMessageBox.Show("请先登录交易账户", "消息");
+                return;
+            }
+
             MessageBoxResult result = HsMessageBox.Show("执行一键撤单将撤回所有未成交交易单，それOK?", "消息", MessageBoxButton.OKCancel);
             if (result != MessageBoxResult.OK)
             {

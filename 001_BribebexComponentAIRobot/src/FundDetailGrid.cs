@@ -14,8 +14,8 @@ namespace Bribebex.Component.AIRobot
     public class FundDetailGrid : ComponentBase
     {
         /// <summary>
-        /// The default collection is created once at registration and shared by every instance that
-        /// never sets DataSource, so clearing or adding here touches that shared list.
+        /// The default collection is created once at registration; each instance gets its own in
+        /// the constructor, so clearing or adding touches only that grid's rows.
         /// </summary>
         public static readonly DependencyProperty DataSourceProperty = DependencyProperty.Register("DataSource", typeof(ObservableCollection<StrategyTradeFundViewModel>), typeof(FundDetailGrid), new PropertyMetadata(new ObservableCollection<StrategyTradeFundViewModel>()));
 
@@ -53,6 +53,7 @@ namespace Bribebex.Component.AIRobot
 
         public FundDetailGrid()
         {
+            DataSource = new ObservableCollection<StrategyTradeFundViewModel>();
             // Subscribes in the constructor, so replies are handled even before the template is
             // applied.
             AIRobotContext.AddObserver(AIRobotPanel.PTradeAI, Observer);

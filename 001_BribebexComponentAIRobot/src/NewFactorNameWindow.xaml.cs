@@ -46,7 +46,9 @@ namespace Bribebex.Component.AIRobot
                 errorInfo.Text = "无法使用非法字符逗号";
                 return;
             }
-            // The new name is written into the same info object the caller passed in.
+            // The new name is written into the same info object the caller passed in, and the old
+            // one is put back if the service does not store it.
+            string oldName = m_value.factor_name;
             m_value.factor_name = name;
             AIRobotApiResult result = AIRobotStatic.Api.ModFactorInfo(m_value);
             if (result.ErrorNo == 0)
@@ -59,6 +61,7 @@ namespace Bribebex.Component.AIRobot
             }
             else
             {
+                m_value.factor_name = oldName;
                 errorInfo.Text = result.ErrorInfo;
             }       
             

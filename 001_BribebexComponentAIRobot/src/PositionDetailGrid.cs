@@ -26,6 +26,9 @@ namespace Bribebex.Component.AIRobot
         public PositionDetailGrid()
         {
             strategyParam = null;
+            // Each grid has its own rows and starts on the day it is created.
+            DataSource = new ObservableCollection<StrategyTradePositionViewModel>();
+            QueryDate = DateTime.Now;
 
             // timer is always null at this point, so this line does nothing on a new instance.
             timer?.Dispose();
@@ -36,7 +39,7 @@ namespace Bribebex.Component.AIRobot
 
 
         /// <summary>
-        /// The default collection is shared by all instances that never set DataSource.
+        /// The constructor gives each instance its own collection.
         /// </summary>
         public static readonly DependencyProperty DataSourceProperty = DependencyProperty.Register("DataSource", typeof(ObservableCollection<StrategyTradePositionViewModel>), typeof(PositionDetailGrid), new PropertyMetadata(new ObservableCollection<StrategyTradePositionViewModel>()));
 
@@ -57,8 +60,8 @@ namespace Bribebex.Component.AIRobot
             set { SetValue(RefreshCommandProperty, value); }
         }
         /// <summary>
-        /// The default is captured once when the type is first used, not when each control is
-        /// created.
+        /// The default is captured once when the type is first used; the constructor sets each
+        /// control to the day it is created.
         /// </summary>
         public static readonly DependencyProperty QueryDateProperty = DependencyProperty.Register("QueryDate", typeof(DateTime), typeof(PositionDetailGrid), new PropertyMetadata(DateTime.Now));
 
@@ -96,8 +99,8 @@ namespace Bribebex.Component.AIRobot
         {
             // One-shot: the period is infinite, so each query must call this again to keep
             // polling. Calling it again resets the countdown, for example 1000 gives a query about
-            // one second later.
-            timer.Change(dueTime, Timeout.Infinite);
+            // one second later. After Dispose the timer is null and nothing is armed.
+            timer?.Change(dueTime, Timeout.Infinite);
         }
 
         /// <summary>
@@ -253,8 +256,9 @@ namespace Bribebex.Component.AIRobot
         public void Dispose()
         {
             // Stops further callbacks, but a callback already queued on the dispatcher may still
-            // run.
-            timer.Dispose();
+            // run; it no longer re-arms the timer.
+            timer?.Dispose();
+            timer = null;
         }
     }
 }

@@ -251,7 +251,8 @@ namespace Bribebex.Component.AIRobot
         public PositionDetailPaginationGrid()
         {
             // The control subscribes on construction for the rest of its life, and it registers as
-            // the publisher of today's query requests.
+            // the publisher of today's query requests. Each grid has its own rows.
+            DataSource = new ObservableCollection<StrategyTradePositionViewModel>();
             AIRobotContext.AddObserver(AIRobotPanel.AIRobotTrade, NotifyEventHandler);
             AIRobotContext.AddObserver(AIRobotPanel.PTradeAI, NotifyPTradeAIEventHandler);
             AIRobotContext.RegisterPublish(AIRobotPanel.AITradeQuery);
@@ -296,11 +297,20 @@ namespace Bribebex.Component.AIRobot
         /// </summary>
         private void RefreshPositionAction()
         {
-            var ret = AIRobotStatic.Api.StrategyTradePositionInfoQry(m_strategyID, m_lastStrategyTradeDate,m_lastStrategyQueryPageIndex);
+            // The strategy, date and page of this query are kept, so a reply that a newer query has
+            // overtaken is dropped and rows are numbered for the page that was asked for.
+            string strategyID = m_strategyID;
+            string tradeDate = m_lastStrategyTradeDate;
+            int pageIndex = m_lastStrategyQueryPageIndex;
+            var ret = AIRobotStatic.Api.StrategyTradePositionInfoQry(strategyID, tradeDate, pageIndex);
             // The query runs on a pool thread, but DataSource and the pagination control belong to
             // the UI thread, so every change to them is marshalled back to the dispatcher.
             Dispatcher.BeginInvoke(new Action(() =>
             {
+                if (strategyID != m_strategyID || tradeDate != m_lastStrategyTradeDate || pageIndex != m_lastStrategyQueryPageIndex)
+                {
+                    return;
+                }
                 DataSource.Clear();
                 // A date change sets this flag so that the first result shown for the new date
                 // snaps the pager back to page 1. The flag is cleared once it has been used.
@@ -340,9 +350,8 @@ namespace Bribebex.Component.AIRobot
                     m_paginationControl.RecordCount = ret.Result.total_business;
                 }
                 // Row numbers continue across pages: with page size 50, page 3 starts at 50 * 2 +
-                // 1 = 101. The index comes from the pagination control, not from the page index
-                // that was sent in the query.
-                int baseID = (int)m_paginationControl.PageSize * (m_paginationControl.CurrentPageIndex - 1);
+                // 1 = 101. The index is the page index that was sent in the query.
+                int baseID = (int)m_paginationControl.PageSize * (pageIndex - 1);
                 for (int i = 0; i < recordCount; i++)
                 {
                     positionInfo = positionList[i];

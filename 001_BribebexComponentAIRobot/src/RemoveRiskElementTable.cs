@@ -22,9 +22,14 @@ namespace Bribebex.Component.AIRobot
                 new FrameworkPropertyMetadata(typeof(RemoveRiskElementTable)));
         }
 
+        public RemoveRiskElementTable()
+        {
+            DataSource = new ObservableCollection<RemoveRiskElementVm>();
+        }
+
         /// <summary>
-        /// The default collection is one shared instance for every table that does not set its own,
-        /// so its contents are cleared and refilled on each template apply.
+        /// Each table gets its own collection in the constructor; its contents are cleared and
+        /// refilled on each template apply.
         /// </summary>
         public static readonly DependencyProperty DataSourceProperty =
             DependencyProperty.Register("DataSource", typeof(ObservableCollection<RemoveRiskElementVm>),

@@ -56,8 +56,7 @@ namespace Bribebex.Component.AIRobot
 
         static StrategyBackTestList()
         {
-            // This default collection is the value returned by DataSource until something assigns
-            // a new one.
+            // This default collection is replaced by each instance's own in the constructor.
             DataSourceProperty = DependencyProperty.Register("DataSource", typeof(ObservableCollection<HisBackTestViewModel>), typeof(StrategyBackTestList), new PropertyMetadata(new ObservableCollection<HisBackTestViewModel>()));
             RefreshCommandProperty = DependencyProperty.Register("RefreshCommand", typeof(ICommand), typeof(StrategyBackTestList));
             DeleteCommandProperty = DependencyProperty.Register("DeleteCommand", typeof(ICommand), typeof(StrategyBackTestList));
@@ -65,6 +64,11 @@ namespace Bribebex.Component.AIRobot
             OpenCommandProperty = DependencyProperty.Register("OpenCommand", typeof(ICommand), typeof(StrategyBackTestList));
             QueryPromptProperty = DependencyProperty.Register("QueryPrompt", typeof(string), typeof(StrategyBackTestList), new PropertyMetadata(""));
             FrameworkElement.DefaultStyleKeyProperty.OverrideMetadata(typeof(StrategyBackTestList), new FrameworkPropertyMetadata(typeof(StrategyBackTestList)));
+        }
+
+        public StrategyBackTestList()
+        {
+            DataSource = new ObservableCollection<HisBackTestViewModel>();
         }
 
         #region DependencyProperty
@@ -238,8 +242,11 @@ namespace Bribebex.Component.AIRobot
                 var ret = AIRobotStatic.Api.GetBackTestListInfo(1);
                 // Results are applied through the dispatcher because DataSource and QueryPrompt
                 // are bound to the UI and must be changed on its thread.
+                // The flag is cleared only once the reply is applied, so a second load cannot
+                // clear the list in between and have both replies add their rows.
                 base.Dispatcher.BeginInvoke(new Action(() =>
                 {
+                    _IsLoading = false;
                     if (ret.ErrorNo != 0)
                     {
                         this.QueryPrompt = "【策略回测列表】数据查询失败，错误描述：" + ret.ErrorInfo;
@@ -273,9 +280,9 @@ namespace Bribebex.Component.AIRobot
                         vm.ID = i + 1;
                         vm.createTime = info.time;
                         vm.frequency = info.frequency;
-                        // Only the exact value "day" shows as daily bars. Any other value,
+                        // Only the exact value "1d" shows as daily bars. Any other value,
                         // including null, is shown as minute bars.
-                        if (info.frequency == "day")
+                        if (info.frequency == "1d")
                         {
                             vm.strfrequency = "日k";
                         }
@@ -299,7 +306,6 @@ namespace Bribebex.Component.AIRobot
                         this.DataSource.Add(vm);
                     }
                 }));
-                _IsLoading = false;
             });
             td.Start();
         }

@@ -129,6 +129,11 @@ namespace Bribebex.Component.AIRobot
             DefaultStyleKeyProperty.OverrideMetadata(typeof(StrategyBackTestListPagination), new FrameworkPropertyMetadata(typeof(StrategyBackTestListPagination)));
         }
 
+        public StrategyBackTestListPagination()
+        {
+            DataSource = new ObservableCollection<HisBackTestViewModel>();
+        }
+
         private bool IsQuery = false;
         HsPagination paginations;
         HsDataGrid datagrid;
@@ -402,15 +407,15 @@ namespace Bribebex.Component.AIRobot
                         item.ID = (nAddIndex + i + 1);
                         item.createTime = info.time;
                         item.frequency = info.frequency;
-                        // The display label is chosen only from whether the frequency equals "1d".
-                        // Every other value gets the second label.
+                        // The display label is chosen only from whether the frequency equals "1d",
+                        // which is daily. Every other value is labelled minute.
                         if (info.frequency == "1d")
                         {
-                            item.strfrequency = "分钟";
+                            item.strfrequency = "日";
                         }
                         else
                         {
-                            item.strfrequency = "日";
+                            item.strfrequency = "分钟";
                         }
                         // Each figure is stored twice: as text with two decimals for display, and
                         // as a decimal kept alongside it, presumably for sorting. For example,

@@ -51,6 +51,11 @@ namespace Bribebex.Component.AIRobot
                 new FrameworkPropertyMetadata(typeof(StrategyElementTable)));
         }
 
+        public StrategyElementTable()
+        {
+            DataSource = new ObservableCollection<StrategyElementVm>();
+        }
+
         public override void OnApplyTemplate()
         {
             base.OnApplyTemplate();
@@ -61,8 +66,8 @@ namespace Bribebex.Component.AIRobot
             AIRobotContext.AddObserver(AIRobotPanel.StrategyGrid, Notify_StrategyGridQuery);
             AIRobotContext.AddObserver(AIRobotPanel.AIRobotMain, Notify_AIRobotClose);
             AIRobotContext.AddObserver(AIRobotPanel.CustomStrategy, Notify_UserStrategyCheck);
-            // A default value in PropertyMetadata is one object shared by every instance that has
-            // not set DataSource. Clearing it here empties that shared collection for all of them.
+            // Each table has its own collection (see the constructor), so clearing it here only
+            // drops this table's rows before they are rebuilt.
             DataSource.Clear();
             // Other panels read the rows through the context, so it must point at this same
             // collection before rows are added.

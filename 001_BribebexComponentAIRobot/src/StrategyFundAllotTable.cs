@@ -23,6 +23,11 @@ namespace Bribebex.Component.AIRobot
             CheckCommandProperty = DependencyProperty.Register("CheckCommand", typeof(ICommand), typeof(StrategyFundAllotTable));
             DefaultStyleKeyProperty.OverrideMetadata(typeof(StrategyFundAllotTable), new FrameworkPropertyMetadata(typeof(StrategyFundAllotTable)));
         }
+
+        public StrategyFundAllotTable()
+        {
+            DataSource = new ObservableCollection<StrategyFundAllotVm>();
+        }
         #region 属性
 
         /// <summary>

@@ -49,6 +49,11 @@ namespace Bribebex.Component.AIRobot
                 new FrameworkPropertyMetadata(typeof(StrategyListTable)));
         }
 
+        public StrategyListTable()
+        {
+            DataSource = new ObservableCollection<StrategyViewModel>();
+        }
+
         public override void OnApplyTemplate()
         {
             base.OnApplyTemplate();

@@ -47,6 +47,11 @@ namespace Bribebex.Component.AIRobot
                 new FrameworkPropertyMetadata(typeof(StrategyModelTable)));
         }
 
+        public StrategyModelTable()
+        {
+            DataSource = new ObservableCollection<StrategyModel>();
+        }
+
         public override void OnApplyTemplate()
         {
             base.OnApplyTemplate();

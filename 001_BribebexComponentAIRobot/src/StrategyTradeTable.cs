@@ -40,12 +40,12 @@ namespace Bribebex.Component.AIRobot
 
         /// <summary>
         /// Only the log grid and the new-share grid are disposed here; either may be null when the
-        /// template did not supply it.
+        /// template did not supply it. The trade observer is removed from the context.
         /// </summary>
         public void Dispose()
         {
             
-            
+                AIRobotContext.RemoveObserver(NotifyEvent);
                 vloGrid?.Dispose();
                 NewStockDetail?.Dispose();
            

@@ -114,10 +114,10 @@ namespace Bribebex.Engine.AIRobot
             BackTestTimer?.Dispose();
             // Created disarmed and then started with a period of Infinite, so each tick fires once
             // and the callback decides whether to re-arm; ticks therefore never overlap.
-            BackTestTimer = new Timer(BackTestLogCallBack, null, Timeout.Infinite, Timeout.Infinite);
+            BackTestTimer = new Timer(BackTestResultCallBack, null, Timeout.Infinite, Timeout.Infinite);
             BackTestTimer.Change(Interval * 2, Timeout.Infinite);
             LogTimer?.Dispose();
-            LogTimer = new Timer(BackTestResulttLogCallBack, null, Timeout.Infinite, Timeout.Infinite);
+            LogTimer = new Timer(BackTestLogCallBack, null, Timeout.Infinite, Timeout.Infinite);
             // Log polling starts at once, while result polling waits Interval * 2 (20 s for a new
             // run, 2 s for a resumed run).
             LogTimer.Change(0, Timeout.Infinite);
@@ -149,7 +149,7 @@ namespace Bribebex.Engine.AIRobot
         /// 定时查询日志
         /// </summary>
         /// <param name="o"></param>
-        private void BackTestResulttLogCallBack(object o)
+        private void BackTestLogCallBack(object o)
         {
             QueryBackTestLog();
             try
@@ -168,9 +168,9 @@ namespace Bribebex.Engine.AIRobot
         /// 定时展示结果
         /// </summary>
         /// <param name="o"></param>
-        private void BackTestLogCallBack(object o)
+        private void BackTestResultCallBack(object o)
         {
-            bool flag = false;
+            bool isStop = false;
             AIRobotApiResult<BackTestListInfo> rs = null;
             if (_backTestType == BackTestType.FactorBackTest || _backTestType == BackTestType.FactorStockChoose)
             {
@@ -199,12 +199,12 @@ namespace Bribebex.Engine.AIRobot
                 // Details accumulates every batch, while AddDetails carries only the rows from
                 // this poll.
                 Details.AddRange(data.factor_info_list);
-                var dateTime = new AIRobotResultMessage();
-                dateTime.IsEnd = false;
-                dateTime.Details = Details;
-                dateTime.AddDetails = data.factor_info_list;
+                var message = new AIRobotResultMessage();
+                message.IsEnd = false;
+                message.Details = Details;
+                message.AddDetails = data.factor_info_list;
                 OnMessageEvent("策略进度");
-                OnResultEvent(dateTime);
+                OnResultEvent(message);
             }
             else if (rs.ErrorNo == 2)
             {
@@ -212,9 +212,9 @@ namespace Bribebex.Engine.AIRobot
                 // The helper returns false when an error log with content exists, so a failure
                 // only ends the run once its error log is available; otherwise the next poll tries
                 // again.
-                if (!this.GetErrorLogUnNull())
+                if (!this.IsErrorLogNull())
                 {
-                    flag = true;
+                    isStop = true;
                     info = "任务失败";
                     no = 2;
                     OnMessageEvent("停止查询轮询！");
@@ -226,13 +226,13 @@ namespace Bribebex.Engine.AIRobot
             }
             else if (rs.ErrorNo == 1)
             {
-                flag = true;
+                isStop = true;
                 info = "后台报错";
                 no = 1;
                 OnMessageEvent("检测到后台报错：" + rs.ErrorInfo);
             }
 
-            if (flag)
+            if (isStop)
             {
                 //获取最终日志信息
                 if (_backTestType == BackTestType.FactorBackTest || _backTestType == BackTestType.StrategyBackTest)
@@ -361,7 +361,7 @@ namespace Bribebex.Engine.AIRobot
         /// 查询所属错误日志
         /// </summary>
         /// <returns></returns>
-        private bool GetErrorLogUnNull()
+        private bool IsErrorLogNull()
         {
             var resultErr = AIRobotStatic.Api.GetStrategyBacktestErrorLog(is_back_test_continue, BackTestId, "0");
             if (resultErr.ErrorNo == 0 &&

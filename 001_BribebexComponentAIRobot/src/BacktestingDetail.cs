@@ -1431,7 +1431,7 @@ namespace Bribebex.Component.AIRobot
                 //异步开始回测
                 Thread thread = new Thread(delegate ()
                 {
-                    AIRobotApiResult<BackTestIdlInfo> response = engine.StartBacktest(info, this.currentType, this.tradeFactorKeys);//【启动回测：后台返回回测ID】
+                    AIRobotApiResult<BackTestIdInfo> response = engine.StartBacktest(info, this.currentType, this.tradeFactorKeys);//【启动回测：后台返回回测ID】
 
                     Dispatcher.BeginInvoke(new Action(() =>
                     {

@@ -86,7 +86,7 @@ namespace Bribebex.Component.AIRobot
         private void LoadCustomStrategy(string checkedId)
         {
             DataSource.Clear();
-            AIRobotApiResult<CustomStrategyInfoList> result = AIRobotStatic.Api.CustomStrategyInfoInfoQry();
+            AIRobotApiResult<CustomStrategyInfoList> result = AIRobotStatic.Api.CustomStrategyInfoQry();
             if (result.ErrorNo != 0 || result.Result.AttackReferStockList == null)
             {
                 return;

@@ -278,7 +278,7 @@ namespace Bribebex.Engine.AIRobot
         /// </summary>
         /// <param name="info"></param>
         /// <param name="type"></param>
-        public AIRobotApiResult<BackTestIdlInfo> StartBacktest(BackTestInfo info,
+        public AIRobotApiResult<BackTestIdInfo> StartBacktest(BackTestInfo info,
             BackTestType type,
             List<TradeFactorKeyValue> tradeParam = null)
         {
@@ -294,7 +294,7 @@ namespace Bribebex.Engine.AIRobot
             // ContinueBacktest set.
             Interval = 10000;
             is_back_test_continue = false;
-            AIRobotApiResult<BackTestIdlInfo> rs = null;
+            AIRobotApiResult<BackTestIdInfo> rs = null;
             if(_backTestType == BackTestType.FactorBackTest || _backTestType == BackTestType.FactorStockChoose)
             {
                 rs = AIRobotStatic.Api.FactorBackTestCheck(info);

@@ -59,9 +59,9 @@ namespace Bribebex.Engine.AIRobot
                 // inside the try. The catch then turns that into ERROR_PARSE_EXCEPTION rather than
                 // letting it propagate.
                 AIRobotApiResult result = new AIRobotApiResult();
-                JObject joinResult = JObject.Parse(o.Content);
-                result.ErrorNo = joinResult.GetValue("errorno").Value<int>();
-                result.ErrorInfo = joinResult.GetValue("info").Value<string>();
+                JObject jsonResult = JObject.Parse(o.Content);
+                result.ErrorNo = jsonResult.GetValue("errorno").Value<int>();
+                result.ErrorInfo = jsonResult.GetValue("info").Value<string>();
 
                 return result;
             }
@@ -96,16 +96,16 @@ namespace Bribebex.Engine.AIRobot
             try
             {
                 AIRobotApiResult<T> apiResult = new AIRobotApiResult<T>();
-                JObject joinResult = JObject.Parse(o.Content);
-                apiResult.ErrorNo = joinResult.GetValue("errorno").Value<int>();
-                apiResult.ErrorInfo = joinResult.GetValue("info").Value<string>();
+                JObject jsonResult = JObject.Parse(o.Content);
+                apiResult.ErrorNo = jsonResult.GetValue("errorno").Value<int>();
+                apiResult.ErrorInfo = jsonResult.GetValue("info").Value<string>();
                 // A negative server error number returns at once with Result left unset; "data" is
                 // not read in that case.
                 if(apiResult.ErrorNo < 0)
                 {
                     return apiResult;
                 }
-                string strData = joinResult.GetValue("data").ToString();
+                string strData = jsonResult.GetValue("data").ToString();
                 // The server sends this literal text in "data" when a query has no rows. It
                 // becomes ErrorNo -1 with a null Result, so callers must check ErrorNo before
                 // using Result even when the server reported success.
@@ -543,7 +543,7 @@ namespace Bribebex.Engine.AIRobot
         /// FactorBackTestStart, FactorBackTestQry and FactorBackTestEnd then take.
         /// </summary>
         [MethodImplAttribute(MethodImplOptions.NoInlining)]
-        public AIRobotApiResult<BackTestIdlInfo> FactorBackTestCheck(BackTestInfo info)
+        public AIRobotApiResult<BackTestIdInfo> FactorBackTestCheck(BackTestInfo info)
         {
             Request request = new Request() { Domain = AIRobotStatic.DoMain, Resource = AIRobotStatic.FactorBackTestCheckResource, Method = Method.POST };
 
@@ -558,7 +558,7 @@ namespace Bribebex.Engine.AIRobot
             request.CookieContainer = AIRobotStatic.svrContainer;
 
             Response o = request.GetResponse();
-            return GetCommonResult<BackTestIdlInfo>(o);
+            return GetCommonResult<BackTestIdInfo>(o);
         }
 
         /// <summary>
@@ -644,7 +644,7 @@ namespace Bribebex.Engine.AIRobot
         /// the strategy backtest start, query and end calls.
         /// </summary>
         [MethodImplAttribute(MethodImplOptions.NoInlining)]
-        public AIRobotApiResult<BackTestIdlInfo> StrategyBackTestCheck(BackTestInfo info)
+        public AIRobotApiResult<BackTestIdInfo> StrategyBackTestCheck(BackTestInfo info)
         {
             Request request = new Request() { Domain = AIRobotStatic.DoMain, Resource = AIRobotStatic.StrategyBackTestCheckResource, Method = Method.POST };
 
@@ -659,7 +659,7 @@ namespace Bribebex.Engine.AIRobot
             request.CookieContainer = AIRobotStatic.svrContainer;
 
             Response o = request.GetResponse();
-            return GetCommonResult<BackTestIdlInfo>(o);
+            return GetCommonResult<BackTestIdInfo>(o);
         }
 
         /// <summary>
@@ -754,13 +754,13 @@ namespace Bribebex.Engine.AIRobot
         /// must not be null, because it is enumerated without a check.
         /// </summary>
         [MethodImplAttribute(MethodImplOptions.NoInlining)]
-        public AIRobotApiResult<StrategyTradeIdInfo> StrategyTradeStart(string freQuency, string strategyId, List<TradeFactorKeyValue> listParam)
+        public AIRobotApiResult<StrategyTradeIdInfo> StrategyTradeStart(string frequency, string strategyId, List<TradeFactorKeyValue> listParam)
         {
             Request request = new Request() { Domain = AIRobotStatic.DoMain, Resource = AIRobotStatic.StrategyTradeStartResource, Method = Method.POST, TimeOut = 60 * 1000 };
 
             request.AddParameters("userid", AIRobotStatic.USER_ID);
 
-            request.AddParameters("frequency", freQuency);
+            request.AddParameters("frequency", frequency);
             if(strategyId != null)
             {
                 request.AddParameters("strategy_id", strategyId);
@@ -1168,12 +1168,12 @@ namespace Bribebex.Engine.AIRobot
             AIRobotApiResult<StrategyTradeFund> result = new AIRobotApiResult<StrategyTradeFund>();
             try
             {
-                JObject joinResult = JObject.Parse(o.Content);
+                JObject jsonResult = JObject.Parse(o.Content);
                 // A missing "data" key makes GetValue return null, and the ToString call throws
                 // inside the try. The catch reports it as ERROR_PARSE_EXCEPTION.
-                string strData1 = joinResult.GetValue("data").ToString();
+                string strData = jsonResult.GetValue("data").ToString();
                 result.ErrorNo = 0;
-                result.Result = JsonConvert.DeserializeObject<StrategyTradeFund>(strData1);
+                result.Result = JsonConvert.DeserializeObject<StrategyTradeFund>(strData);
             }
             catch
             {
@@ -1187,7 +1187,7 @@ namespace Bribebex.Engine.AIRobot
         /// the trade result and stat queries.
         /// </summary>
         [MethodImplAttribute(MethodImplOptions.NoInlining)]
-        public AIRobotApiResult<CustomStrategyInfoList> CustomStrategyInfoInfoQry()
+        public AIRobotApiResult<CustomStrategyInfoList> CustomStrategyInfoQry()
         {
             Method method = AIRobotStatic.IsQueryServer ? Method.POST : Method.GET;
             Request request = new Request() { Domain = AIRobotStatic.DoMain, Resource = AIRobotStatic.CustomStrategyInfoQryResource, Method = method };
@@ -1211,15 +1211,15 @@ namespace Bribebex.Engine.AIRobot
             AIRobotApiResult<CustomStrategyInfoList> result = new AIRobotApiResult<CustomStrategyInfoList>();
             try
             {
-                JObject joinResult = JObject.Parse(o.Content);
-                string strData1 = joinResult.GetValue("data").ToString();
+                JObject jsonResult = JObject.Parse(o.Content);
+                string strData = jsonResult.GetValue("data").ToString();
                 // The server's "data" is wrapped into an object so it binds to
                 // CustomStrategyInfoList. For example, data [ {...}, {...} ] becomes
                 // {"AttackReferStockList":[ {...}, {...} ]}.
-                strData1 = "{\"AttackReferStockList\":" + strData1 + "}";
+                strData = "{\"AttackReferStockList\":" + strData + "}";
                 // The server's own "errorno" is not read; any reply that parses counts as success.
                 result.ErrorNo = 0;
-                result.Result = JsonConvert.DeserializeObject<CustomStrategyInfoList>(strData1);
+                result.Result = JsonConvert.DeserializeObject<CustomStrategyInfoList>(strData);
             }
             catch
             {
@@ -1253,10 +1253,10 @@ namespace Bribebex.Engine.AIRobot
             try
             {
                 AIRobotApiResult<CustomStrategyInfoList> result = new AIRobotApiResult<CustomStrategyInfoList>();
-                JObject joinResult = JObject.Parse(o.Content);
+                JObject jsonResult = JObject.Parse(o.Content);
                 // "data" holds a number here. Only 1 means deleted; any other value is reported as
                 // "strategy does not exist" with ErrorNo -1. Non-numeric data ends in the catch.
-                int nres = joinResult.GetValue("data").Value<int>();
+                int nres = jsonResult.GetValue("data").Value<int>();
                 if (nres == 1)
                 {
                     result.ErrorNo = 0;
@@ -1410,10 +1410,10 @@ namespace Bribebex.Engine.AIRobot
             try
             {
                 
-                JObject joinResult = JObject.Parse(o.Content);
-                string strData1 = joinResult.GetValue("data").ToString();
+                JObject jsonResult = JObject.Parse(o.Content);
+                string strData = jsonResult.GetValue("data").ToString();
                 result.ErrorNo = 0;
-                result.Result = JsonConvert.DeserializeObject<StrategyTradeResult>(strData1);
+                result.Result = JsonConvert.DeserializeObject<StrategyTradeResult>(strData);
 
             }
             catch
@@ -1459,10 +1459,10 @@ namespace Bribebex.Engine.AIRobot
             try
             {
 
-                JObject joinResult = JObject.Parse(o.Content);
-                string strData1 = joinResult.GetValue("data").ToString();
+                JObject jsonResult = JObject.Parse(o.Content);
+                string strData = jsonResult.GetValue("data").ToString();
                 result.ErrorNo = 0;
-                result.Result = JsonConvert.DeserializeObject<StrategyTradeStat>(strData1);
+                result.Result = JsonConvert.DeserializeObject<StrategyTradeStat>(strData);
 
             }
             catch

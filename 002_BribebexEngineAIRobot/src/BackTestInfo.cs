@@ -30,7 +30,7 @@ namespace Bribebex.Engine.AIRobot
     /// <summary>
     /// 回测编号及回测日期（回测检查的返回）
     /// </summary>
-    public class BackTestIdlInfo
+    public class BackTestIdInfo
     {
         public string backtest_id;
         public string[] date;

@@ -60,7 +60,7 @@ namespace Bribebex.EngineExample
                     ended.Set();
                 };
                 Console.WriteLine("开始策略回测 {0} 至 {1}（第一次查询结果在 20 秒后）", info.start_date, info.end_date);
-                AIRobotApiResult<BackTestIdlInfo> started = engine.StartBacktest(info, BackTestType.StrategyBackTest, tradeParam);
+                AIRobotApiResult<BackTestIdInfo> started = engine.StartBacktest(info, BackTestType.StrategyBackTest, tradeParam);
                 if (started == null)
                 {
                     return 1;

@@ -180,7 +180,7 @@ namespace Bribebex.StrategyServer
             };
             run.Name = (factor ? "因子回测 " : "策略回测 ") + run.Id;
             c.User.Runs.Add(run);
-            return Reply.Ok(new BackTestIdlInfo { backtest_id = run.Id, date = Market.Days(start, end, run.Frequency).Select(d => d.ToString("yyyy-MM-dd")).ToArray() });
+            return Reply.Ok(new BackTestIdInfo { backtest_id = run.Id, date = Market.Days(start, end, run.Frequency).Select(d => d.ToString("yyyy-MM-dd")).ToArray() });
         }
 
         /// <summary>

@@ -89,7 +89,7 @@ namespace Bribebex.Engine.AIRobot.Tests
         {
             string factorId = SaveFactor("自定义策略", 1, 0);
             AIRobotStatic.IsQueryServer = false;
-            CustomStrategyInfo listed = this.api.CustomStrategyInfoInfoQry().Result.AttackReferStockList.Single();
+            CustomStrategyInfo listed = this.api.CustomStrategyInfoQry().Result.AttackReferStockList.Single();
             Assert.Equal(factorId, listed.id);
             Assert.Equal("自定义策略", listed.name);
 
@@ -98,7 +98,7 @@ namespace Bribebex.Engine.AIRobot.Tests
             AIRobotApiResult<CustomStrategyInfoList> again = this.api.DelCustomStrategyInfo(factorId);
             Assert.Equal(-1, again.ErrorNo);
             Assert.Equal("该策略不存在", again.ErrorInfo);
-            Assert.Empty(this.api.CustomStrategyInfoInfoQry().Result.AttackReferStockList);
+            Assert.Empty(this.api.CustomStrategyInfoQry().Result.AttackReferStockList);
         }
 
         [Fact]

@@ -143,7 +143,7 @@ namespace Bribebex.Engine.AIRobot.Tests
         {
             AIRobotStatic.IsQueryServer = true;
             server.Reply(200, "{\"errorno\":9,\"data\":[{\"id\":\"c1\",\"name\":\"mine\"}]}");
-            var list = AIRobotStatic.Api.CustomStrategyInfoInfoQry();
+            var list = AIRobotStatic.Api.CustomStrategyInfoQry();
             Assert.Equal(0, list.ErrorNo);
             Assert.Equal("mine", list.Result.AttackReferStockList[0].name);
 

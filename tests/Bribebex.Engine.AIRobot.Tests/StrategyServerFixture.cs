@@ -107,7 +107,7 @@ namespace Bribebex.Engine.AIRobot.Tests
         /// </summary>
         protected static string StartHistoryRun(BackTestInfo info, List<TradeFactorKeyValue> tradeParam = null)
         {
-            AIRobotApiResult<BackTestIdlInfo> check = AIRobotStatic.Api.StrategyBackTestCheck(info);
+            AIRobotApiResult<BackTestIdInfo> check = AIRobotStatic.Api.StrategyBackTestCheck(info);
             Assert.Equal(0, check.ErrorNo);
             AIRobotStatic.Api.StrategyBackTestStart(info, check.Result.backtest_id, tradeParam);
             return check.Result.backtest_id;

@@ -13,6 +13,6 @@ namespace Bribebex.Component.AIRobot
         /// <summary>
         /// 勾选状态属性
         /// </summary>
-        public const string ItemAttrbute_Check = "check";
+        public const string ItemAttribute_Check = "check";
     }
 }

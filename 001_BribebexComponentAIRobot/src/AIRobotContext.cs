@@ -60,7 +60,7 @@ namespace Bribebex.Component.AIRobot
         public static StrategyFactorDetailInfo StrategyDetailInfo = new StrategyFactorDetailInfo();
         public static ObservableCollection<StrategyFundAllotVm> StrategyFundAllotCollection { get; set; }
         public static ObservableCollection<RemoveRiskElementVm> RemoveRiskElementCollection { get; set; }
-        public static ObservableCollection<StrategyViewModel> StrategyViewModeltCollection { get; set; }
+        public static ObservableCollection<StrategyViewModel> StrategyViewModelCollection { get; set; }
         public static ObservableCollection<StrategyElementVm> StrategyElementCollection { get; set; }
         /// <summary>
         /// Reads the three settings once per process. Convert.ToInt32 turns a null value into 0,

@@ -264,15 +264,15 @@ namespace Bribebex.Component.AIRobot
                 strCondition = $"确定启动策略：【{CustomStrategy.CustomStrategyName}】({cboFrequencySet.SelectedValue}模式)\r\n";
                 // Every risk element is sent, unchecked ones as "0", so the server receives the
                 // full set of keys, under the risk field names (risk_maN_up is sent as indus_maN_up).
-                foreach (var elment in AIRobotContext.RemoveRiskElementCollection)
+                foreach (var element in AIRobotContext.RemoveRiskElementCollection)
                 {
                     TradeFactorKeyValue trade = new TradeFactorKeyValue();
-                    trade.Key = elment.ElementKey.Replace("risk_", "indus_");
-                    if (elment.IsChecked)
+                    trade.Key = element.ElementKey.Replace("risk_", "indus_");
+                    if (element.IsChecked)
                     {
                         // strItems stays null when nothing is checked, which is what suppresses
                         // the risk-items line below.
-                        strItems += (elment.ElementValue + "；");
+                        strItems += (element.ElementValue + "；");
                         trade.Value = "1";
                     }
                     else

@@ -1500,11 +1500,11 @@ namespace Bribebex.Component.AIRobot
         /// </summary>
         public void UnInitBacktestingDetail()
         {
-            XuDisposed();
+            ReleaseResources();
             GC.SuppressFinalize(this);
         }
 
-        private void XuDisposed()
+        private void ReleaseResources()
         {
             if (this.txtErrorView != null)
             {
@@ -1606,7 +1606,7 @@ namespace Bribebex.Component.AIRobot
                         bool bNewName = false;
                         // A factor id already present in the strategy list means saving should
                         // replace that strategy rather than create a new one.
-                        foreach (StrategyViewModel item in AIRobotContext.StrategyViewModeltCollection)
+                        foreach (StrategyViewModel item in AIRobotContext.StrategyViewModelCollection)
                         {
                             if (item.StrategyID == detailInfo.factor_id)
                             {

@@ -222,9 +222,9 @@ namespace Bribebex.Component.AIRobot
         {
             base.OnApplyTemplate();
             // The grid is cleared on Loaded, before any query has been started.
-            this.Loaded += MyHoldGrid_Loaded;
+            this.Loaded += BusinessDetailGrid_Loaded;
             // Replaces any command assigned before the template was applied.
-            RefreshCommand = new RelayCommand(RefreshCommand_TClick);
+            RefreshCommand = new RelayCommand(RefreshCommand_Click);
         }
 
         /// <summary>
@@ -232,7 +232,7 @@ namespace Bribebex.Component.AIRobot
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void MyHoldGrid_Loaded(object sender, RoutedEventArgs e)
+        private void BusinessDetailGrid_Loaded(object sender, RoutedEventArgs e)
         {
             this.DataSource.Clear();
         }
@@ -240,7 +240,7 @@ namespace Bribebex.Component.AIRobot
         /// <summary>
         /// 刷新查询
         /// </summary>
-        private void RefreshCommand_TClick()
+        private void RefreshCommand_Click()
         {
             // Starts the first query after one second. Later queries follow every 30 seconds.
             this.LoopTimer(1000);

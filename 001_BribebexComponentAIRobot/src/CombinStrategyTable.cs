@@ -615,10 +615,10 @@ namespace Bribebex.Component.AIRobot {
         {
             if (AIRobotOperation.Change == operation)
             {
-                var dd = obj as CustomStrategyVm;
+                var vm = obj as CustomStrategyVm;
 
                 //只选了策略元素
-                if (dd == null)
+                if (vm == null)
                 {
                     //防止显示之前选的
                     AIRobotContext.StrategyDetailInfo.custom_strategy_id = null;
@@ -633,10 +633,10 @@ namespace Bribebex.Component.AIRobot {
 
                 // Checking a custom strategy changes the settings too, so the back test saves them
                 // as a new factor.
-                if (dd.IsChecked)
+                if (vm.IsChecked)
                 {
-                    AIRobotContext.StrategyDetailInfo.custom_strategy_id = dd.Id;
-                    AIRobotContext.StrategyDetailInfo.custom_strategy_name = dd.CustomStrategyName;
+                    AIRobotContext.StrategyDetailInfo.custom_strategy_id = vm.Id;
+                    AIRobotContext.StrategyDetailInfo.custom_strategy_name = vm.CustomStrategyName;
 
                     _IsChanged = true;
                     _LastFactorID = null;

@@ -87,7 +87,7 @@ namespace Bribebex.Component.AIRobot
                 {
                     // Convert.ToBoolean throws FormatException for text other than "True" or
                     // "False", in any case. It returns false for null.
-                    vm.IsChecked = Convert.ToBoolean(userConfig[sub.Key].GetAttribute(AIRobotConfigConst.ItemAttrbute_Check));
+                    vm.IsChecked = Convert.ToBoolean(userConfig[sub.Key].GetAttribute(AIRobotConfigConst.ItemAttribute_Check));
                     // Convert.ToDecimal parses with the current culture, matching the ToString
                     // used when saving. For example, 1.5 is saved as "1,5" under a comma-decimal
                     // culture and is read back the same way.
@@ -202,7 +202,7 @@ namespace Bribebex.Component.AIRobot
                 // decimal.ToString keeps the stored scale, so a value of 2.50 is written as
                 // "2.50".
                 configItem[item.ElementKey].Value = item.ElementValue.ToString();
-                configItem[item.ElementKey].SetAttribute(AIRobotConfigConst.ItemAttrbute_Check,
+                configItem[item.ElementKey].SetAttribute(AIRobotConfigConst.ItemAttribute_Check,
                     item.IsChecked.ToString());
             }
         }

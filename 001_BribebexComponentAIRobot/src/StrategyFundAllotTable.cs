@@ -81,27 +81,27 @@ namespace Bribebex.Component.AIRobot
             // Per-user values override the config defaults one key at a time. A key missing from
             // the user config starts unticked with the default value from the parent config.
             ConfigItem userItem = AIRobotContext.GetUserConfig(AIRobotStatic.FundAllot_Key, true);
-            foreach (ConfigItem consDorpMemberArray in parentItem.Items)
+            foreach (ConfigItem allotItem in parentItem.Items)
             {
                 StrategyFundAllotVm dataSourceModel = new StrategyFundAllotVm();
-                dataSourceModel.AllotNo = consDorpMemberArray.GetAttribute("No");
-                dataSourceModel.AllotKey = consDorpMemberArray.Key;
-                if (userItem != null && userItem.HasItem(consDorpMemberArray.Key))
+                dataSourceModel.AllotNo = allotItem.GetAttribute("No");
+                dataSourceModel.AllotKey = allotItem.Key;
+                if (userItem != null && userItem.HasItem(allotItem.Key))
                 {
                     // Convert.ToBoolean and Convert.ToDecimal throw if the stored text is not a
                     // valid boolean or number. A null value gives false or 0.
-                    dataSourceModel.IsChecked = Convert.ToBoolean(userItem[consDorpMemberArray.Key].GetAttribute("IsChecked"));
-                    dataSourceModel.AllotValue = Convert.ToDecimal(userItem[consDorpMemberArray.Key].Value);
+                    dataSourceModel.IsChecked = Convert.ToBoolean(userItem[allotItem.Key].GetAttribute("IsChecked"));
+                    dataSourceModel.AllotValue = Convert.ToDecimal(userItem[allotItem.Key].Value);
                 }
                 else
                 {
                     dataSourceModel.IsChecked = false;
-                    dataSourceModel.AllotValue = Convert.ToDecimal(consDorpMemberArray.Value);
+                    dataSourceModel.AllotValue = Convert.ToDecimal(allotItem.Value);
                 }
                 // These texts and units are only for display. A key not listed here uses the key
                 // itself as its condition text with an empty unit. The "/10" unit applies to the
                 // take-profit and stop-loss ratios.
-                switch (consDorpMemberArray.Key)
+                switch (allotItem.Key)
                 {
                     case "buy_refer_ratio":
                         dataSourceModel.AllotCondition = "当单只股票的买入参照比例<=";
@@ -136,7 +136,7 @@ namespace Bribebex.Component.AIRobot
                         dataSourceModel.AllotUnit = "天";
                         break;
                     default:
-                        dataSourceModel.AllotCondition = consDorpMemberArray.Key;
+                        dataSourceModel.AllotCondition = allotItem.Key;
                         dataSourceModel.AllotUnit = "";
                         break;
                 }

@@ -61,7 +61,7 @@ namespace Bribebex.Component.AIRobot
             AIRobotContext.AddObserver(AIRobotPanel.FactorReName, Notify_FactorReName);
             // The backtest detail reads the rows through the context, so it must point at this
             // same collection before rows are added.
-            AIRobotContext.StrategyViewModeltCollection = DataSource;
+            AIRobotContext.StrategyViewModelCollection = DataSource;
             LoadStrategyList();
             CheckCommand = new RelayCommand<StrategyViewModel>(StrategyCheckCommand);
             DeleteCommand = new RelayCommand<StrategyViewModel>(StrategyDeleteCommand);

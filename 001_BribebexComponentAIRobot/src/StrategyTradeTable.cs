@@ -16,7 +16,7 @@ namespace Bribebex.Component.AIRobot
     public class StrategyTradeTable:ComponentBase
     {
         private HsTabControl Part_TabControl;
-        private StrategyTradeLogGrid vloGrid;
+        private StrategyTradeLogGrid logGrid;
         private NewStockDetailGrid NewStockDetail;
         //新股统购
         private TabItem NewStockBuy;
@@ -46,7 +46,7 @@ namespace Bribebex.Component.AIRobot
         {
             
                 AIRobotContext.RemoveObserver(NotifyEvent);
-                vloGrid?.Dispose();
+                logGrid?.Dispose();
                 NewStockDetail?.Dispose();
            
         }
@@ -59,7 +59,7 @@ namespace Bribebex.Component.AIRobot
             #region 子控件赋值
 
             Part_TabControl =  GetTemplateChild("PART_TabControl") as HsTabControl;
-            vloGrid= GetTemplateChild("Part_StrategyTradeLog") as StrategyTradeLogGrid;
+            logGrid= GetTemplateChild("Part_StrategyTradeLog") as StrategyTradeLogGrid;
             NewStockDetail = GetTemplateChild("Part_NewStockDetail") as NewStockDetailGrid;
             
             #endregion
@@ -95,16 +95,16 @@ namespace Bribebex.Component.AIRobot
             GraphCommand = new RelayCommand(OnGraph);
         }
 
-        private void NotifyEvent(AIRobotOperation obj, object e)
+        private void NotifyEvent(AIRobotOperation operation, object obj)
         {
-            if (obj == AIRobotOperation.Trade)
+            if (operation == AIRobotOperation.Trade)
             {
-                string c = e as string;
+                string code = obj as string;
                 // Only Trade notifications carry a traded code; a non-string payload sets the code
                 // to null, which makes OnGraph show the warning.
-                if (CurrentCode != c)
+                if (CurrentCode != code)
                 {
-                    CurrentCode = c;
+                    CurrentCode = code;
                 }
             }
         }

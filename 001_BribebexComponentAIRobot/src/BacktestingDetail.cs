@@ -1048,7 +1048,7 @@ namespace Bribebex.Component.AIRobot
                             // Win rate is a fraction from 0 to 1, not a percentage. With 3 wins
                             // and 1 loss it is 3 / 4 = 0.75, shown as "0.75". When there are no
                             // closed round trips the value stays "--".
-                            Double percent = ((double)winNum / (double)(winNum + loseNum));
+                            Double percent = ((double)winNum / (winNum + loseNum));
                             svalue = percent.ToString("f2");
                         }
 

@@ -344,7 +344,7 @@ namespace Bribebex.Component.AIRobot
                     // When one push holds more records than the page size, the page size grows to
                     // the full count, so every record fits on one page; otherwise the list would
                     // be cut at the first 50.
-                    if (lstEntrust.Count > (long)this.Pagination.PageSize)
+                    if (lstEntrust.Count > this.Pagination.PageSize)
                     {
                         this.Pagination.PageSize = (uint)lstEntrust.Count;
                     }

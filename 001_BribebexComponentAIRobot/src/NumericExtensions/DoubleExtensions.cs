@@ -1,3 +1,5 @@
+using System.Runtime.CompilerServices;
+
 namespace NumericExtensions
 {
     static class DoubleExtensions
@@ -5,10 +7,14 @@ namespace NumericExtensions
         /// <summary>
         /// NaN and either infinity become 0.0; every finite value returns unchanged.
         /// </summary>
-        [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        public static
-            double
-                    ToFiniteOrZero(this double a) { if (double.IsNaN(a) || double.IsInfinity(a)) { return default(double); } return a;
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static double ToFiniteOrZero(this double value)
+        {
+            if (double.IsNaN(value) || double.IsInfinity(value))
+            {
+                return default(double);
+            }
+            return value;
         }
     }
 }

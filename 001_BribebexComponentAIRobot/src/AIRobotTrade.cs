@@ -135,7 +135,7 @@ namespace Bribebex.Component.AIRobot
             // The timer is one-shot (period -1), so each poll must re-arm it; a -1 due time stops
             // polling until something re-arms it, and a null timer after Dispose makes this a
             // no-op.
-            timerGetStrategyTradeInfo?.Change(iTime, -1);
+            timerGetStrategyTradeInfo?.Change(iTime, Timeout.Infinite);
         }
         /// <summary>
         /// Runs on a thread-pool thread: the API call happens off the UI thread and all control
@@ -247,7 +247,7 @@ namespace Bribebex.Component.AIRobot
             timerGetStrategyTradeInfo = new Timer(GetStrategyTradeInfo, null, Timeout.Infinite, Timeout.Infinite);
             // First poll after 1000 ms, then every minute via RestartTradeInfoTimer; a new
             // AIRobotTrade timer starts only here.
-            timerGetStrategyTradeInfo.Change(1000, -1);
+            timerGetStrategyTradeInfo.Change(1000, Timeout.Infinite);
             StartTradeCommand = new RelayCommand<object>(StartTradeCommandCore);
             StopTradeCommand = new RelayCommand(StopTradeCommandCore);
         }

@@ -11,7 +11,7 @@ namespace Bribebex.Component.AIRobot
 {
     public class EntrustDetailGrid : ComponentBase, IDisposable
     {
-        System.Threading.Timer _t;
+        System.Threading.Timer _timer;
 
         private string UserId = null;
 
@@ -204,10 +204,10 @@ namespace Bribebex.Component.AIRobot
             DataSource = new ObservableCollection<StrategyTradeEntrustViewModel>();
             QueryDate = DateTime.Now;
 
-            _t?.Dispose();
-            // The timer starts disarmed (due time and period -1) and only ever fires once per
+            _timer?.Dispose();
+            // The timer starts disarmed (due time and period Infinite) and only ever fires once per
             // arming; LoopTimer re-arms it, so no polling happens until something calls LoopTimer.
-            _t = new System.Threading.Timer(new System.Threading.TimerCallback(Callback), null, dueTime: -1, period: -1);
+            _timer = new System.Threading.Timer(new System.Threading.TimerCallback(Callback), null, dueTime: System.Threading.Timeout.Infinite, period: System.Threading.Timeout.Infinite);
 
         }
 
@@ -218,7 +218,7 @@ namespace Bribebex.Component.AIRobot
         /// </summary>
         public void LoopTimer(int dueTime = 30000)
         {
-            _t?.Change(dueTime: dueTime, period: -1);
+            _timer?.Change(dueTime: dueTime, period: System.Threading.Timeout.Infinite);
         }
 
         /// <summary>
@@ -236,8 +236,8 @@ namespace Bribebex.Component.AIRobot
         /// </summary>
         public void Dispose()
         {
-            _t?.Dispose();
-            _t = null;
+            _timer?.Dispose();
+            _timer = null;
         }
 
         public override void OnApplyTemplate()
